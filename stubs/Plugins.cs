@@ -1,0 +1,41 @@
+// Stand-ins for plug-ins that the game's scripts import. DG.Tweening and com.ootii.Messages are
+// only imported, so each is an empty namespace. NativeShare stands in for the phone's share sheet:
+// Share prints the file and the text that it would share.
+using System;
+
+namespace DG.Tweening
+{
+    internal static class Namespace
+    {
+    }
+}
+
+namespace com.ootii.Messages
+{
+    internal static class Namespace
+    {
+    }
+}
+
+public class NativeShare
+{
+    string file;
+    string text;
+
+    public NativeShare AddFile(string filePath)
+    {
+        file = filePath;
+        return this;
+    }
+
+    public NativeShare SetText(string value)
+    {
+        text = value;
+        return this;
+    }
+
+    public void Share()
+    {
+        Console.WriteLine("share: " + file + " | " + text);
+    }
+}
