@@ -176,7 +176,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public string lastTrigger;
 
         public void SetBool(string name, bool value)
         {
@@ -185,7 +184,6 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
-            lastTrigger = name;
         }
     }
 
