@@ -47,16 +47,9 @@ namespace UnityEngine
             Dictionary<Object, Object> copies = new Dictionary<Object, Object>();
             GameObject copy = CopyHierarchy(source, null, copies);
             copy.name = source.name + "(Clone)";
-            if (place.HasValue)
-            {
-                copy.transform.position = place.Value.Item1;
-                copy.transform.rotation = place.Value.Item2;
-            }
-            else
-            {
-                copy.transform.position = source.transform.position;
-                copy.transform.rotation = source.transform.rotation;
-            }
+            (Vector3 position, Quaternion rotation) = place ?? (source.transform.position, source.transform.rotation);
+            copy.transform.position = position;
+            copy.transform.rotation = rotation;
             foreach (KeyValuePair<Object, Object> pair in copies)
             {
                 if (pair.Key is Component c && !(c is Transform))
