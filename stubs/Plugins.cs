@@ -1,7 +1,8 @@
 // Stand-ins for plug-ins that the game's scripts import. DG.Tweening and com.ootii.Messages are
 // only imported, so each is an empty namespace. NativeShare stands in for the phone's share sheet:
-// Share prints the file and the text that it would share.
+// Share prints the file, or that it is missing, and the text that it would share.
 using System;
+using System.IO;
 
 namespace DG.Tweening
 {
@@ -36,6 +37,6 @@ public class NativeShare
 
     public void Share()
     {
-        Console.WriteLine("share: " + file + " | " + text);
+        Console.WriteLine("share: " + (File.Exists(file) ? file : "missing " + file) + " | " + text);
     }
 }

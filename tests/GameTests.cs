@@ -262,6 +262,7 @@ public class GameTests
     {
         Begin();
         string shared = Output(() => Program.Command("share"));
+        Assert.DoesNotContain("share: missing", shared);
         string file = shared.Split("share: ")[1].Split(" | ")[0];
         Assert.Equal(Application.persistentDataPath, Path.GetDirectoryName(file));
         Assert.True(File.Exists(file));

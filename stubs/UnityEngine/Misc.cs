@@ -96,8 +96,19 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string persistentDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
+        static string dataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
             ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "hopper");
+
+        /// <summary>The folder exists, as on a device.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                Directory.CreateDirectory(dataPath);
+                return dataPath;
+            }
+            set => dataPath = value;
+        }
     }
 
     /// <summary>Kept in a file under Application.persistentDataPath, so values survive a restart.</summary>
@@ -136,7 +147,6 @@ namespace UnityEngine
 
         static void Save()
         {
-            Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllLines(FilePath, values.Select(p => p.Key + "=" + p.Value));
         }
     }
@@ -214,11 +224,12 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
-        /// <summary>Writes a blank placeholder file under persistentDataPath.</summary>
+        /// <summary>Writes a blank placeholder file under persistentDataPath at the end of the
+        /// frame, as the engine does once the frame is drawn.</summary>
         public static void CaptureScreenshot(string filename)
         {
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, filename), new byte[0]);
+            string path = Path.Combine(Application.persistentDataPath, filename);
+            EngineHost.endOfFrame.Add(() => File.WriteAllBytes(path, new byte[0]));
         }
     }
 

@@ -295,6 +295,11 @@ namespace UnityEngine
             EngineHost.coroutines.RemoveAll(c => c.routine == routine);
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            EngineHost.coroutines.Remove(routine);
+        }
+
         public void StopAllCoroutines()
         {
             EngineHost.coroutines.RemoveAll(c => c.owner == this);
