@@ -656,7 +656,10 @@ public class PlayerController : MonoBehaviour
                     {
                         AudioSource.PlayClipAtPoint(Aguaclip, cam.transform.position, .5f);
                     }
-
+                    if (online)
+                    {
+                        OM.UpdatePos(newpos, grados, "Blow");
+                    }
                     morir();
                 }
                 else

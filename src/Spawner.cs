@@ -45,6 +45,7 @@ public class Spawner : MonoBehaviour
         else if (singleton != this)
         {
             Destroy(gameObject);
+            return;
         }
         StartCoroutine(SpawnZ());
     }

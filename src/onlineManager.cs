@@ -46,6 +46,7 @@ public class onlineManager : MonoBehaviour
     public Text SearchingText;
     public Text ButtonText;
     public bool isSearching;
+    Coroutine loadingtextCoroutine;
     public int wins;
 
     public GameObject LostPanel;
@@ -376,14 +377,14 @@ public class onlineManager : MonoBehaviour
         {
             socket.Emit("GetRooms");
             ButtonText.text = "CANCEL";
-            StartCoroutine(loadingtext());
+            loadingtextCoroutine = StartCoroutine(loadingtext());
         }
         else
         {
             socket.Emit("CancelSearch");
             ButtonText.text = "PLAY";
             Host = false;
-            StopCoroutine(loadingtext());
+            StopCoroutine(loadingtextCoroutine);
         }
     }
 
