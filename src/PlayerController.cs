@@ -470,9 +470,9 @@ public class PlayerController : MonoBehaviour
     void OnSwipeUp()
     {
         RaycastHit hit;
-        Vector3 halfExtends = new Vector3(transform.position.x, transform.position.y, transform.position.z + DistanciaCentro);
-        Debug.DrawRay(halfExtends, transform.TransformDirection(Vector3.down) * 5, Color.blue);
-        if (Physics.Raycast(halfExtends, transform.TransformDirection(Vector3.down), out hit, Mathf.Infinity))
+        Vector3 rayOrigin = new Vector3(transform.position.x, transform.position.y, transform.position.z + DistanciaCentro);
+        Debug.DrawRay(rayOrigin, transform.TransformDirection(Vector3.down) * 5, Color.blue);
+        if (Physics.Raycast(rayOrigin, transform.TransformDirection(Vector3.down), out hit, Mathf.Infinity))
         {
             if (!muerto && canJump)
             {
@@ -541,9 +541,9 @@ public class PlayerController : MonoBehaviour
     {
         RaycastHit hit;
 
-        Vector3 halfExtends = new Vector3(transform.position.x, transform.position.y, transform.position.z - DistanciaCentro);
-        Debug.DrawRay(halfExtends, transform.TransformDirection(Vector3.down) * 5, Color.blue);
-        if (Physics.Raycast(halfExtends, transform.TransformDirection(Vector3.down), out hit, Mathf.Infinity))
+        Vector3 rayOrigin = new Vector3(transform.position.x, transform.position.y, transform.position.z - DistanciaCentro);
+        Debug.DrawRay(rayOrigin, transform.TransformDirection(Vector3.down) * 5, Color.blue);
+        if (Physics.Raycast(rayOrigin, transform.TransformDirection(Vector3.down), out hit, Mathf.Infinity))
         {
             if (!muerto && canJump)
             {
@@ -592,9 +592,9 @@ public class PlayerController : MonoBehaviour
     void OnSwipeLeft()
     {
         RaycastHit hit;
-        Vector3 halfExtends = new Vector3(transform.position.x - DistanciaCentro, transform.position.y, transform.position.z);
-        Debug.DrawRay(halfExtends, transform.TransformDirection(Vector3.down) * 5, Color.red);
-        if (Physics.Raycast(halfExtends, transform.TransformDirection(Vector3.down), out hit, Mathf.Infinity))
+        Vector3 rayOrigin = new Vector3(transform.position.x - DistanciaCentro, transform.position.y, transform.position.z);
+        Debug.DrawRay(rayOrigin, transform.TransformDirection(Vector3.down) * 5, Color.red);
+        if (Physics.Raycast(rayOrigin, transform.TransformDirection(Vector3.down), out hit, Mathf.Infinity))
         {
             if (!muerto && canJump)
             {
@@ -637,9 +637,9 @@ public class PlayerController : MonoBehaviour
     void OnSwipeRight()
     {
         RaycastHit hit;
-        Vector3 halfExtends = new Vector3(transform.position.x + DistanciaCentro, transform.position.y, transform.position.z);
-        Debug.DrawRay(halfExtends, transform.TransformDirection(Vector3.down) * 5, Color.red);
-        if (Physics.Raycast(halfExtends, transform.TransformDirection(Vector3.down), out hit, Mathf.Infinity))
+        Vector3 rayOrigin = new Vector3(transform.position.x + DistanciaCentro, transform.position.y, transform.position.z);
+        Debug.DrawRay(rayOrigin, transform.TransformDirection(Vector3.down) * 5, Color.red);
+        if (Physics.Raycast(rayOrigin, transform.TransformDirection(Vector3.down), out hit, Mathf.Infinity))
         {
             if (!muerto && canJump)
             {
