@@ -335,7 +335,7 @@ public class PlayerController : MonoBehaviour
     void checkSwipe()
     {
         //Check if Vertical swipe
-        if (verticalMove() > SWIPE_THRESHOLD && verticalMove() > horizontalValMove())
+        if (verticalMove() > SWIPE_THRESHOLD && verticalMove() > horizontalMove())
         {
             if (fingerDown.y - fingerUp.y > 0)//up swipe
             {
@@ -381,7 +381,7 @@ public class PlayerController : MonoBehaviour
         }
 
         //Check if Horizontal swipe
-        else if (horizontalValMove() > SWIPE_THRESHOLD && horizontalValMove() > verticalMove())
+        else if (horizontalMove() > SWIPE_THRESHOLD && horizontalMove() > verticalMove())
         {
 
 
@@ -454,7 +454,7 @@ public class PlayerController : MonoBehaviour
         return Mathf.Abs(fingerDown.y - fingerUp.y);
     }
 
-    float horizontalValMove()
+    float horizontalMove()
     {
         return Mathf.Abs(fingerDown.x - fingerUp.x);
     }
