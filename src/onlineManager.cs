@@ -242,7 +242,7 @@ public class onlineManager : MonoBehaviour
         }
         if (!Host)
         {
-            cam.GetComponent<Camara>().offsetX = -cam.GetComponent<Camara>().offsetX;
+            cam.offsetX = -cam.offsetX;
         }
         AnimStartMenu.SetTrigger("button");
         StartMatchText.text = "3";
