@@ -7,7 +7,8 @@ using UnityEngine;
 /// apart, and then copies rows onto both ends.
 /// </summary>
 public class Spawner : MonoBehaviour
-{    public static Spawner singleton;
+{
+    public static Spawner singleton;
     public TypeObjects[] types;
     public TypeObjects carretera;
     public TypeObjects agua;
