@@ -96,18 +96,20 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string dataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
-            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "hopper");
+        static string dataPath = Created(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
+            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "hopper"));
 
-        /// <summary>The folder exists, as on a device.</summary>
+        /// <summary>The folder exists, as on a device: it is made when the path is set.</summary>
         public static string persistentDataPath
         {
-            get
-            {
-                Directory.CreateDirectory(dataPath);
-                return dataPath;
-            }
-            set => dataPath = value;
+            get => dataPath;
+            set => dataPath = Created(value);
+        }
+
+        static string Created(string path)
+        {
+            Directory.CreateDirectory(path);
+            return path;
         }
     }
 
